@@ -321,7 +321,7 @@ namespace WIND
                             if (objDb.EnableUserInWIND(oTools.LoginName, ref sResult) == 1)
                             {
                                 ShowNotification(UserStatus.ENABLED.ToString());
-                                oTools.LoginName = sWindLoginName;
+                                sWindLoginName = oTools.LoginName;
                                 StartTimer();
                                 sWindCrntStatus = WindLoginStatus.Logined.ToString();
                             }
