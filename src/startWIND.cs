@@ -334,7 +334,7 @@ namespace WIND
                                 // means not logged in, 1 means started and 2 means Exit was
                                 // pressed.
                                 iLoginSuccess = 0;
-                                this.Hide();
+                                this.Close();
                                 return;
                             }
                             else
@@ -342,13 +342,13 @@ namespace WIND
                                 string strRet = string.Empty;
                                 // The alert service is enabled for oTools.LoginName, not for the
                                 // typed name. If the call does not return 1, execution goes on to
-                                // the common path below, which hides the form and sets
+                                // the common path below, which closes the form and sets
                                 // iLoginSuccess to 1.
                                 int iStat = objDb.EnableUserInWIND(oTools.LoginName, ref strRet);
                                 if (iStat == 1)
                                 {
                                     iLoginSuccess = 1;
-                                    this.Hide();
+                                    this.Close();
                                     return;
                                 }
                             }
@@ -362,7 +362,7 @@ namespace WIND
                         }
                         #endregion "Wind : Wrench,WBS,RR - alert status handling"
 
-                        this.Hide();
+                        this.Close();
 
                         iLoginSuccess = 1;
                     }
