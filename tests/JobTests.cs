@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Shared;
+using Xunit;
+using static WIND.Tests.Harness;
+
+namespace WIND.Tests
+{
+    /// <summary>
+    /// One test a job, through the program's own classes joined as the program joins them.
+    /// </summary>
+    public class JobTests
+    {
+        public static readonly string[] AllSubjects = { "Weekly plan", "Spare parts arrived", "Work order 1042 assigned" };
+
+        private static void Main()
+        {
+            typeof(FrmMain).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
+        }
+
+        private static bool LockedElsewhere()
+        {
+            using (FileStream oStream = new FileStream(Path.Combine(Path.GetTempPath(), "TEST.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
+            {
+                try
+                {
+                    oStream.Lock(0, 1);
+                    oStream.Unlock(0, 1);
+                    return false;
+                }
+                catch (IOException)
+                {
+                    return true;
+                }
+            }
+        }
+
+        [Fact]
+        public void Job1_Start_RefusesWithoutTheComponentDllsAndBesideARunningCopy()
+        {
+            FreshDatabase();
+            string sDll = Path.Combine(Home, "Interop.IWshRuntimeLibrary.dll");
+            File.Move(sDll, sDll + ".away");
+            try
+            {
+                Assert.Equal(new[] { "Component dlls missing." }, Run(Main));
+            }
+            finally
+            {
+                File.Move(sDll + ".away", sDll);
+            }
+
+            Process oFirst = Process.Start(new ProcessStartInfo("mono", "WIND.exe") { WorkingDirectory = Home, UseShellExecute = false });
+            try
+            {
+                Assert.True(Until(LockedElsewhere), "The first copy did not start.");
+                Assert.Equal(new[] { "Application is alreay running." }, Run(Main));
+            }
+            finally
+            {
+                oFirst.Kill();
+                oFirst.WaitForExit();
+            }
+        }
+
+        [Fact]
+        public void Job2_Configuration_IsReadAndAMissingFileOrSettingIsReported()
+        {
+            FreshDatabase();
+            Tools oTools;
+            Connect(out oTools);
+            Assert.Equal("WIND.db", oTools.ServerURL);
+            Assert.Equal("", oTools.ProxyURL);
+            Assert.Equal(1, oTools.LocalServerID);
+
+            string sConfig = Path.Combine(Home, "WrenchConfig.xml");
+            string sKept = File.ReadAllText(sConfig);
+            try
+            {
+                File.Delete(sConfig);
+                Assert.Equal("Configuration file is missing", Run(() => Connect(out oTools)).First());
+                File.WriteAllText(sConfig, sKept.Replace("SERVER_URL", "OTHER_URL"));
+                Assert.Equal("Configuration URL is missing", Run(() => Connect(out oTools)).First());
+            }
+            finally
+            {
+                File.WriteAllText(sConfig, sKept);
+            }
+        }
+
+        [Fact]
+        public void Job3_ServerCheck_TheProgramEndsWhereWindIsNotIntegrated()
+        {
+            FreshDatabase("UPDATE CONFIG_INTEGRATION SET INTEGRATE_WIND = 0");
+            bool bEnded = false;
+            Assert.Equal(new[] { "Wind is not installed in your server. Please integrate Wind with your server and try again." },
+                Run(() => bEnded = Start().IsDisposed));
+            Assert.True(bEnded);
+        }
+
+        [Fact]
+        public void Job4_AutomaticSignIn_AKnownAccountGetsItsMailWithoutTheLoginDialog()
+        {
+            FreshDatabase(KnownAccount("admin"));
+            string[] sSubjects = null;
+            Assert.Empty(Run(() => { Start(); sSubjects = NoticeSubjects(); }));
+            Assert.Equal(AllSubjects, sSubjects);
+        }
+
+        [Fact]
+        public void Job5_LoginDialog_SignsInAnUnknownAccountsUser()
+        {
+            FreshDatabase();
+            string[] sSubjects = null;
+            Assert.Equal(new[] { "WIND LOGIN" }, Run(() => { Start(); sSubjects = NoticeSubjects(); }, Login("admin", "wind123")));
+            Assert.Equal(AllSubjects, sSubjects);
+        }
+
+        [Fact]
+        public void Job6_TimedAlerts_LaterChecksShowOnlyTheMailNotYetPoppedUp()
+        {
+            FreshDatabase(KnownAccount("admin"));
+            string[] sFirst = null, sSecond = null;
+            Run(() =>
+            {
+                Start();
+                // Later checks wait the interval that the first check reads from the server.
+                Sql("UPDATE USER_MSTR SET ALERT_INTERVAL = 0");
+                sFirst = NoticeSubjects();
+                Sql("INSERT INTO MAIL_BOX VALUES (4, 'planner', '2026-12-04 08:00:00', 'High', 'Work order 1043 assigned', 'Check valve V-2.', 1, 1043, 0, 0)");
+                Sql("INSERT INTO MAIL_RECIPIENTS VALUES (4, 'admin', 0)");
+                sSecond = NoticeSubjects();
+            });
+            Assert.Equal(AllSubjects, sFirst);
+            Assert.Equal(new[] { "Work order 1043 assigned" }, sSecond);
+        }
+
+        [Fact]
+        public void Job7_NoticeWindow_MarksItsMailsPoppedUpAndAnOpenedMailRead()
+        {
+            FreshDatabase();
+            string sMessage = null;
+            ShowNotice(oNotice =>
+            {
+                OpenMail(oNotice, 2);
+                sMessage = oNotice.Controls["txtMessage"].Text;
+            });
+            Assert.Equal("Please inspect pump P-7 today.", sMessage);
+            Assert.Equal("1,1,1", Value("SELECT GROUP_CONCAT(POP_STATUS) FROM MAIL_BOX"));
+            Assert.Equal("1", Value("SELECT GROUP_CONCAT(MAIL_ID) FROM MAIL_RECIPIENTS WHERE MAIL_STATUS = 1"));
+        }
+
+        [Fact]
+        public void Job8_TrayMenu_ChecksMailLogsOutAndInAndExits()
+        {
+            FreshDatabase(KnownAccount("admin"));
+            string sSignedIn = null, sLoggedOut = null, sSignedInAgain = null;
+            string[] sChecked = null;
+            bool bExited = false;
+            List<string> texts = Run(() =>
+            {
+                FrmMain fm = Start();
+                NoticeSubjects();
+                sSignedIn = MenuState(fm);
+                Click(fm, "Check Mail");
+                sChecked = NoticeSubjects();
+                Sql("UPDATE MAIL_RECIPIENTS SET MAIL_STATUS = 1");
+                Click(fm, "Check Mail");
+                Click(fm, "Logout");
+                sLoggedOut = MenuState(fm);
+                Click(fm, "Login");
+                sSignedInAgain = MenuState(fm);
+                Click(fm, "Exit");
+                bExited = Until(() => fm.IsDisposed, 5);
+            }, Answer(DialogResult.OK), Login("admin", "wind123"));
+            Assert.Equal(new[] { "Check Mails completed. There are no new mails available.", "WIND LOGIN" }, texts);
+            Assert.Equal("Check Mail,Logout,Exit", sSignedIn);
+            Assert.Equal(AllSubjects, sChecked);
+            Assert.Equal("Login,Exit", sLoggedOut);
+            Assert.Equal("Check Mail,Logout,Exit", sSignedInAgain);
+            Assert.True(bExited);
+        }
+
+        [Fact]
+        public void Job9_ErrorLog_AFailedCheckIsLoggedWhenLoggingIsOn()
+        {
+            FreshDatabase(KnownAccount("admin"), "UPDATE SYS_CONFIG SET ENABLE_ERR_LOG = 1");
+            Run(() =>
+            {
+                FrmMain fm = Start();
+                NoticeSubjects();
+                Sql("DROP TABLE MAIL_BOX");
+                Click(fm, "Check Mail");
+            });
+            Assert.Contains("no such table: MAIL_BOX", File.ReadAllText(Path.Combine(Home, "ErrorLog.txt")));
+        }
+    }
+}
