@@ -10,8 +10,6 @@ namespace Shared
 
         public static bool IsOnlyProcess(string sName)
         {
-            if (oLock != null)
-                return true;
             FileStream oStream = new FileStream(Path.Combine(Path.GetTempPath(), sName + ".lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
             try
             {

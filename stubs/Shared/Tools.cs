@@ -50,7 +50,7 @@ namespace Shared
         public void Initilise()
         {
             Native = null;
-            if (string.IsNullOrEmpty(ServerURL) || ServerURL.Trim().Length == 0)
+            if (string.IsNullOrWhiteSpace(ServerURL))
                 return;
             string sPath = Path.Combine(ApplicationPath ?? string.Empty, ServerURL.Trim());
             Native = new SqliteConnection("Data Source=" + sPath + ";FailIfMissing=True");
@@ -64,8 +64,6 @@ namespace Shared
             try
             {
                 Open(oNative);
-                if (oDs == null)
-                    oDs = new DataSet();
                 foreach (string sItem in sSql)
                 {
                     int iComma = sItem.IndexOf(',');
