@@ -89,7 +89,6 @@ namespace WIND
             if (lvMails.SelectedItems.Count > 0)
             {
                 DataRow dr = (DataRow)lvMails.SelectedItems[0].Tag;
-                txtMessage.Text = dr["MESSAGE"].ToString();
                 objDb.UpdateMailREAD(Convert.ToInt32(dr["MAIL_ID"].ToString()), ref sErr);
             }
         }
