@@ -9,6 +9,8 @@ namespace WIND
             if (disposing && (components != null))
             {
                 components.Dispose();
+                // Mono's NotifyIcon doesn't join the container it is given.
+                notifyIcon1.Dispose();
             }
             base.Dispose(disposing);
         }

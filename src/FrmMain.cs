@@ -260,6 +260,7 @@ namespace WIND
                     ShowNotification(UserStatus.NOTEXISTS.ToString());
                     Application.Exit();
                 }
+                objWindStart.Dispose();
             }
             catch
             {
@@ -285,6 +286,8 @@ namespace WIND
 
                 clsDB c = new clsDB(ref oTools);
                 c.OpenConfig(ref oTools);
+                if (this.IsDisposed)
+                    return;
 
                 objDb = new clsDB(ref oTools);
                 // The app only runs when WIND is integrated. A non-empty sErr is shown before

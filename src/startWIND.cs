@@ -356,8 +356,9 @@ namespace WIND
                         else if (sErr == "WrenchDISABLED")
                         {
                             MessageBox.Show("Current user is disabled in Wrench.", oTools.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                            // This ends the whole message loop and leaves iLoginSuccess unchanged.
-                            Application.Exit();
+                            // This closes the dialog and leaves iLoginSuccess unchanged, so ShowLogin
+                            // ends the program.
+                            this.Close();
                             return;
                         }
                         #endregion "Wind : Wrench,WBS,RR - alert status handling"

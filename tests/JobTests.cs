@@ -17,7 +17,7 @@ namespace WIND.Tests
     {
         public static readonly string[] AllSubjects = { "Weekly plan", "Spare parts arrived", "Work order 1042 assigned" };
 
-        private static void Main()
+        internal static void Main()
         {
             typeof(FrmMain).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
         }

@@ -152,6 +152,31 @@ namespace WIND.Tests
         }
 
         [Fact]
+        public void Start_TheProgramEndsAfterTheFirstMessageOfAnErrorThatEndsIt()
+        {
+            // Run fails unless Program.Main's Application.Run returns.
+            FreshDatabase(KnownAccount("admin"));
+            string sConfig = Path.Combine(Home, "WrenchConfig.xml");
+            string sKept = File.ReadAllText(sConfig);
+            try
+            {
+                File.Delete(sConfig);
+                Assert.Equal(new[] { "Configuration file is missing" }, Run(JobTests.Main));
+                File.WriteAllText(sConfig, sKept.Replace("SERVER_URL", "OTHER_URL"));
+                Assert.Equal(new[] { "Configuration URL is missing" }, Run(JobTests.Main));
+                File.WriteAllText(sConfig, sKept.Replace("f3op0ARAp3N6cfapU/bmyw==", ""));
+                Assert.Equal(new[] { "Invalid target server specified in configuration file.  Please contact your administor" }, Run(JobTests.Main));
+            }
+            finally
+            {
+                File.WriteAllText(sConfig, sKept);
+            }
+
+            FreshDatabase("UPDATE USER_MSTR SET USERDISABLED = 1");
+            Assert.Equal(new[] { "WIND LOGIN", "Current user is disabled in Wrench." }, Run(JobTests.Main, Login("admin", "wind123")));
+        }
+
+        [Fact]
         public void LoginDialog_WarnsOfAnEmptyNameAndAWrongPassword()
         {
             FreshDatabase();
@@ -163,17 +188,13 @@ namespace WIND.Tests
         }
 
         [Fact]
-        public void LoginDialog_EnablesDisabledAlertsOnYes_ADisabledUserOrExitEndsTheProgram()
+        public void LoginDialog_EnablesDisabledAlertsOnYes_ExitEndsTheProgram()
         {
             bool bEnded = false;
             FreshDatabase("UPDATE USER_MSTR SET WIND_ENABLED = 0");
             Assert.Equal(2, Run(() => bEnded = Start().IsDisposed, Login("admin", "wind123"), Answer(DialogResult.Yes)).Count);
             Assert.False(bEnded);
             Assert.Equal("1", Value("SELECT WIND_ENABLED FROM USER_MSTR"));
-
-            FreshDatabase("UPDATE USER_MSTR SET USERDISABLED = 1");
-            Assert.Equal(new[] { "WIND LOGIN", "Current user is disabled in Wrench." }, Run(() => bEnded = Start().IsDisposed, Login("admin", "wind123")));
-            Assert.True(bEnded);
 
             FreshDatabase();
             Run(() => bEnded = Start().IsDisposed, f => ((Button)f.Controls["btnExit"]).PerformClick());
