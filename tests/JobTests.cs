@@ -68,7 +68,7 @@ namespace WIND.Tests
         }
 
         [Fact]
-        public void Job2_Configuration_IsReadAndAMissingFileOrSettingIsReported()
+        public void Job2_Configuration_IsRead_AMissingFileOrSettingIsReportedAndEndsTheProgram()
         {
             FreshDatabase();
             Tools oTools;
@@ -81,10 +81,13 @@ namespace WIND.Tests
             string sKept = File.ReadAllText(sConfig);
             try
             {
+                // Run fails unless Program.Main's Application.Run returns.
                 File.Delete(sConfig);
-                Assert.Equal("Configuration file is missing", Run(() => Connect(out oTools)).First());
+                Assert.Equal(new[] { "Configuration file is missing" }, Run(Main));
                 File.WriteAllText(sConfig, sKept.Replace("SERVER_URL", "OTHER_URL"));
-                Assert.Equal("Configuration URL is missing", Run(() => Connect(out oTools)).First());
+                Assert.Equal(new[] { "Configuration URL is missing" }, Run(Main));
+                File.WriteAllText(sConfig, sKept.Replace("f3op0ARAp3N6cfapU/bmyw==", ""));
+                Assert.Equal(new[] { "Invalid target server specified in configuration file.  Please contact your administor" }, Run(Main));
             }
             finally
             {

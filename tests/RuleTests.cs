@@ -152,31 +152,6 @@ namespace WIND.Tests
         }
 
         [Fact]
-        public void Start_TheProgramEndsAfterTheFirstMessageOfAnErrorThatEndsIt()
-        {
-            // Run fails unless Program.Main's Application.Run returns.
-            FreshDatabase(KnownAccount("admin"));
-            string sConfig = Path.Combine(Home, "WrenchConfig.xml");
-            string sKept = File.ReadAllText(sConfig);
-            try
-            {
-                File.Delete(sConfig);
-                Assert.Equal(new[] { "Configuration file is missing" }, Run(JobTests.Main));
-                File.WriteAllText(sConfig, sKept.Replace("SERVER_URL", "OTHER_URL"));
-                Assert.Equal(new[] { "Configuration URL is missing" }, Run(JobTests.Main));
-                File.WriteAllText(sConfig, sKept.Replace("f3op0ARAp3N6cfapU/bmyw==", ""));
-                Assert.Equal(new[] { "Invalid target server specified in configuration file.  Please contact your administor" }, Run(JobTests.Main));
-            }
-            finally
-            {
-                File.WriteAllText(sConfig, sKept);
-            }
-
-            FreshDatabase("UPDATE USER_MSTR SET USERDISABLED = 1");
-            Assert.Equal(new[] { "WIND LOGIN", "Current user is disabled in Wrench." }, Run(JobTests.Main, Login("admin", "wind123")));
-        }
-
-        [Fact]
         public void LoginDialog_WarnsOfAnEmptyNameAndAWrongPassword()
         {
             FreshDatabase();
@@ -188,13 +163,17 @@ namespace WIND.Tests
         }
 
         [Fact]
-        public void LoginDialog_EnablesDisabledAlertsOnYes_ExitEndsTheProgram()
+        public void LoginDialog_EnablesDisabledAlertsOnYes_ADisabledUserOrExitEndsTheProgram()
         {
             bool bEnded = false;
             FreshDatabase("UPDATE USER_MSTR SET WIND_ENABLED = 0");
             Assert.Equal(2, Run(() => bEnded = Start().IsDisposed, Login("admin", "wind123"), Answer(DialogResult.Yes)).Count);
             Assert.False(bEnded);
             Assert.Equal("1", Value("SELECT WIND_ENABLED FROM USER_MSTR"));
+
+            // Through Program.Main: Run fails unless its Application.Run returns.
+            FreshDatabase("UPDATE USER_MSTR SET USERDISABLED = 1");
+            Assert.Equal(new[] { "WIND LOGIN", "Current user is disabled in Wrench." }, Run(JobTests.Main, Login("admin", "wind123")));
 
             FreshDatabase();
             Run(() => bEnded = Start().IsDisposed, f => ((Button)f.Controls["btnExit"]).PerformClick());
