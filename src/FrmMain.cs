@@ -71,7 +71,7 @@ namespace WIND
                 }
                 // The second table may carry ALERT_INTERVAL. When it is present and non-empty, it
                 // replaces the polling interval in minutes for later ticks.
-                if (dsAlert != null && dsAlert.Tables.Count > 0 && dsAlert.Tables[1].Rows.Count > 0 && dsAlert.Tables[1].Rows[0]["ALERT_INTERVAL"] != System.DBNull.Value && dsAlert.Tables[1].Rows[0]["ALERT_INTERVAL"].ToString().Length > 0)
+                if (dsAlert != null && dsAlert.Tables.Count > 1 && dsAlert.Tables[1].Rows.Count > 0 && dsAlert.Tables[1].Rows[0]["ALERT_INTERVAL"] != System.DBNull.Value && dsAlert.Tables[1].Rows[0]["ALERT_INTERVAL"].ToString().Length > 0)
                 {
                     iTimeIntvl = Convert.ToInt32(dsAlert.Tables[1].Rows[0]["ALERT_INTERVAL"].ToString());
                 }
@@ -160,11 +160,11 @@ namespace WIND
         {
             if (s == "stop")
             {
-                timer1.Enabled = true;
+                timer1.Enabled = false;
             }
             else if (s == "start")
             {
-                timer1.Enabled = false;
+                timer1.Enabled = true;
             }
         }
 

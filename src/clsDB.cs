@@ -529,6 +529,7 @@ namespace WIND
                     try
                     {
                         System.Windows.Forms.Application.Exit();
+                        return;
                     }
                     catch (Exception ex)
                     {

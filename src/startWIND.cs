@@ -62,6 +62,8 @@ namespace WIND
         public startWIND(string sLoginName)
         {
             InitializeComponent();
+            new clsDB().OpenConfig(ref oTools);
+            objDb = new clsDB(ref oTools);
             this.txtUerName.Text = sLoginName;
         }
 
@@ -227,11 +229,11 @@ namespace WIND
         {
             if (s == "stop")
             {
-                timer1.Enabled = true;
+                timer1.Enabled = false;
             }
             else if (s == "start")
             {
-                timer1.Enabled = false;
+                timer1.Enabled = true;
             }
         }
 
@@ -311,14 +313,14 @@ namespace WIND
                 }
                 else
                 {
-                    //writing user login information in XML
-                    writeLoginInfoXML();
-
                     // getUserID also fills iTimeInterval and sErr through ref. On a true result
                     // sErr is read as a status code, and only "DISABLED" and "WrenchDISABLED"
                     // change the flow below.
                     if (objDb.getUserID(this.txtUerName.Text, this.txtPwd.Text, ref iTimeInterval, ref sErr) == true)
                     {
+                        //writing user login information in XML
+                        writeLoginInfoXML();
+
                         // The trimmed name is stored here, while getUserID above received the
                         // untrimmed text.
                         sWindLoginName = this.txtUerName.Text.Trim();

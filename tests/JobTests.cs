@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Shared;
 using Xunit;
@@ -121,6 +122,24 @@ namespace WIND.Tests
             string[] sSubjects = null;
             Assert.Equal(new[] { "WIND LOGIN" }, Run(() => { Start(); sSubjects = NoticeSubjects(); }, Login("admin", "wind123")));
             Assert.Equal(AllSubjects, sSubjects);
+
+            // The dialog made with a login name reads its own settings; its timer stops and starts
+            // as asked.
+            startWIND oDialog = null;
+            string sTimer = null;
+            Run(() =>
+            {
+                oDialog = new startWIND("admin");
+                Timer oTimer = (Timer)typeof(startWIND).GetField("timer1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oDialog);
+                oDialog.ChangeTimerStatus("start");
+                sTimer = oTimer.Enabled + "/";
+                oDialog.ChangeTimerStatus("stop");
+                sTimer += oTimer.Enabled;
+                oDialog.ShowDialog();
+            }, Login("admin", "wind123"));
+            Assert.Equal("True/False", sTimer);
+            Assert.Equal(1, oDialog.iLoginSuccess);
+            Assert.Equal("admin", oDialog.sWindLoginName);
         }
 
         [Fact]
@@ -128,17 +147,22 @@ namespace WIND.Tests
         {
             FreshDatabase(KnownAccount("admin"));
             string[] sFirst = null, sSecond = null;
+            bool bShownWhileStopped = true;
             Run(() =>
             {
-                Start();
+                FrmMain fm = Start();
                 // Later checks wait the interval that the first check reads from the server.
                 Sql("UPDATE USER_MSTR SET ALERT_INTERVAL = 0");
                 sFirst = NoticeSubjects();
+                fm.ChangeTimerStatus("stop");
                 Sql("INSERT INTO MAIL_BOX VALUES (4, 'planner', '2026-12-04 08:00:00', 'High', 'Work order 1043 assigned', 'Check valve V-2.', 1, 1043, 0, 0)");
                 Sql("INSERT INTO MAIL_RECIPIENTS VALUES (4, 'admin', 0)");
+                bShownWhileStopped = Until(() => Application.OpenForms.OfType<Notification>().Any(n => n.Visible), 2);
+                fm.ChangeTimerStatus("start");
                 sSecond = NoticeSubjects();
             });
             Assert.Equal(AllSubjects, sFirst);
+            Assert.False(bShownWhileStopped);
             Assert.Equal(new[] { "Work order 1043 assigned" }, sSecond);
         }
 
