@@ -21,7 +21,7 @@ namespace WIND
         private string sWrenchLoginName = string.Empty;
         private string sWindLoginName = string.Empty;
         private int iTimeIntvl = 1;
-        private int iIslOginSuccess = -1;
+        private int iIsLoginSuccess = -1;
         private int iCheckMailOn = -1;
         private int iLogined = 0;
         private DateTime dt = new DateTime();
@@ -56,7 +56,7 @@ namespace WIND
         /// result of -1 is turned into an exception so it is logged in the catch block instead of
         /// being shown.
         /// </summary>
-        private void AlteringMessages()
+        private void AlertingMessages()
         {
             DataTable dtMails = null;
             DataSet dsAlert = null;
@@ -228,7 +228,7 @@ namespace WIND
         {
             try
             {
-                objWindStart = new startWIND(ref iIslOginSuccess, ref oTools, ref objDb);
+                objWindStart = new startWIND(ref iIsLoginSuccess, ref oTools, ref objDb);
                 objWindStart.BringToFront();
                 objWindStart.ShowDialog();
                 // This clears the flag set by the Login menu item, whatever the dialog returned.
@@ -292,7 +292,7 @@ namespace WIND
                 objDb = new clsDB(ref oTools);
                 // The app only runs when WIND is integrated. A non-empty sErr is shown before
                 // exiting.
-                if (objDb.isWindInegratedInENT(ref sErr) != 1)
+                if (objDb.isWindIntegratedInENT(ref sErr) != 1)
                 {
                     if (sErr.Length > 0)
                     {
@@ -436,7 +436,7 @@ namespace WIND
                 }
 
                 // iVal is 0 while a manual check is running. Check Mail and Logout stay disabled
-                // until AlteringMessages sets iVal back to 1.
+                // until AlertingMessages sets iVal back to 1.
                 if (iVal == 0)
                 {
                     tsmCheckMail.Enabled = false;
@@ -477,7 +477,7 @@ namespace WIND
                         notifyIcon1.Visible = true;
                     }
                     isCheckMailClicked = false;
-                    AlteringMessages();
+                    AlertingMessages();
                     // Resetting dt to now restarts the interval, so the next check waits another
                     // full iTimeIntvl minutes.
                     dt = System.DateTime.Now;
@@ -529,7 +529,7 @@ namespace WIND
             iVal = 0;
             isCheckMailClicked = true;
             tsmCheckMail.Enabled = false;
-            AlteringMessages();
+            AlertingMessages();
         }
     }
 }

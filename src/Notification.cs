@@ -57,7 +57,7 @@ namespace WIND
                 }
                 else if (dtMailDetails.Rows.Count > 1)
                 {
-                    objDb.UpdatePOPupStatuBulk(sbMailIds.ToString());
+                    objDb.UpdatePOPupStatusBulk(sbMailIds.ToString());
                 }
             }
             catch (Exception ex)

@@ -26,7 +26,7 @@ namespace WIND
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false); 
                 FrmMain fm = new FrmMain();
-                // This sets iCheckMailOn to 1 for the first alert check. AlteringMessages resets
+                // This sets iCheckMailOn to 1 for the first alert check. AlertingMessages resets
                 // it to -1 after every run.
                 fm.iStartUp = 1;
                 if (sArgs != null)

@@ -225,7 +225,7 @@ namespace WIND
                 sStatus = null;
             }
         }
-        public bool UpdatePOPupStatuBulk(string sMailIds)
+        public bool UpdatePOPupStatusBulk(string sMailIds)
         {
             try
             {
@@ -260,18 +260,18 @@ namespace WIND
             string sCurrentWindowsLoginee = string.Empty, sDomainName = string.Empty,sMacID=string.Empty;
             sErr = string.Empty;
             int iRetVal = -1;
-            bool updted = false;
+            bool bUpdated = false;
             try
             {
                 iRetVal = getWindowsLoginUserAndDomain (ref sCurrentWindowsLoginee, ref sDomainName, ref sMacID , ref sErr);
                 if (iRetVal == -1)
-                    return updted;
+                    return bUpdated;
                 sSql = new string[1];
                 sStatus = new string[1];
                 sSql[0] = "UPDATE MAIL_RECIPIENTS SET MAIL_STATUS=1 WHERE MAIL_ID=" + mailid + " AND MAIL_TO='" + oTools.CompileSQL(oTools.LoginName)  + "'";
                 if (oTools.ExecuteSQL(oTools.Native , sSql, ref  sStatus ,ref sErr) == 1)
-                    updted = true;
-                return updted;
+                    bUpdated = true;
+                return bUpdated;
             }
             catch (Exception Ex)
             {
@@ -280,7 +280,7 @@ namespace WIND
                     oTools.ErrorLog(Ex.ToString(), Ex.Message, "", "clsDB", "WIND");
                 }
                 catch { }
-                return updted;
+                return bUpdated;
             }
             finally
             {
@@ -288,7 +288,7 @@ namespace WIND
             }
         }
         /// <summary>
-        /// This method used to register or authentoicate user
+        /// This method used to register or authenticate user
         /// </summary>
         /// <param name="winName">Wrench login id</param>
         /// <param name="pwd">Wrench password</param>
@@ -343,7 +343,7 @@ namespace WIND
             }
         }
         /// <returns>-1 for error,1 for integrate,0 for not integrate</returns>
-        public int isWindInegratedInENT(ref string sErr)
+        public int isWindIntegratedInENT(ref string sErr)
         {
             DataSet oDS = null;
             int iRetVal = -1;

@@ -25,7 +25,7 @@ namespace WIND
         private ImageList imageList1;
         private CheckBox chkRembr;
         private TextBox txtPwd;
-        private TextBox txtUerName;
+        private TextBox txtUserName;
         private PictureBox pictureBox1;
         private Button btnSubmit;
         private Button btnExit;
@@ -43,10 +43,10 @@ namespace WIND
         /// </summary>
         public int iTimeInterval = -1;
 
-        public startWIND(ref int iTempVar, ref Shared.Tools roTools, ref clsDB oCls)
+        public startWIND(ref int riLoginSuccess, ref Shared.Tools roTools, ref clsDB oCls)
         {
             InitializeComponent();
-            this.iLoginSuccess = iTempVar;
+            this.iLoginSuccess = riLoginSuccess;
             this.oTools = roTools;
             this.objDb = oCls;
 
@@ -64,7 +64,7 @@ namespace WIND
             InitializeComponent();
             new clsDB().OpenConfig(ref oTools);
             objDb = new clsDB(ref oTools);
-            this.txtUerName.Text = sLoginName;
+            this.txtUserName.Text = sLoginName;
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace WIND
                 dtInfo.Columns.Add("isRemember", typeof(bool));
 
                 dr = dtInfo.NewRow();
-                dr["Name"] = this.txtUerName.Text;
+                dr["Name"] = this.txtUserName.Text;
                 dr["Password"] = strEncrypted;
                 dr["isRemember"] = bSave;
 
@@ -177,7 +177,7 @@ namespace WIND
                             string sKey = string.Empty;
                             int iRet = -1;
 
-                            this.txtUerName.Text = dtUserInfo.Rows[0]["Name"].ToString();
+                            this.txtUserName.Text = dtUserInfo.Rows[0]["Name"].ToString();
                             iRet = Shared.Cryptography.Decrypt_String(dtUserInfo.Rows[0]["Password"].ToString(), ref sDeEncrypted, ref sKey);
                             if (iRet == 1)
                             {
@@ -190,7 +190,7 @@ namespace WIND
                         }
                         else
                         {
-                            this.txtUerName.Text = string.Empty;
+                            this.txtUserName.Text = string.Empty;
                             this.txtPwd.Text = string.Empty;
                             this.chkRembr.Checked = false;
                             return false;
@@ -198,7 +198,7 @@ namespace WIND
                     }
                     else
                     {
-                        this.txtUerName.Text = string.Empty;
+                        this.txtUserName.Text = string.Empty;
                         this.txtPwd.Text = string.Empty;
                         this.chkRembr.Checked = false;
                         return false;
@@ -305,10 +305,10 @@ namespace WIND
             {
                 // Only an empty field is rejected, so a name made only of spaces reaches the
                 // database check.
-                if (txtUerName.Text.Length <= 0)
+                if (txtUserName.Text.Length <= 0)
                 {
                     MessageBox.Show("Enter a valid WIND username.", oTools.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    this.txtUerName.Focus();
+                    this.txtUserName.Focus();
                     iLoginSuccess = -1;
                 }
                 else
@@ -316,14 +316,14 @@ namespace WIND
                     // getUserID also fills iTimeInterval and sErr through ref. On a true result
                     // sErr is read as a status code, and only "DISABLED" and "WrenchDISABLED"
                     // change the flow below.
-                    if (objDb.getUserID(this.txtUerName.Text, this.txtPwd.Text, ref iTimeInterval, ref sErr) == true)
+                    if (objDb.getUserID(this.txtUserName.Text, this.txtPwd.Text, ref iTimeInterval, ref sErr) == true)
                     {
                         //writing user login information in XML
                         writeLoginInfoXML();
 
                         // The trimmed name is stored here, while getUserID above received the
                         // untrimmed text.
-                        sWindLoginName = this.txtUerName.Text.Trim();
+                        sWindLoginName = this.txtUserName.Text.Trim();
 
                         #region " Wind : Wrench,WBS,RR - alert status handling "
 
@@ -418,7 +418,7 @@ namespace WIND
             this.imageList1 = new System.Windows.Forms.ImageList(this.components);
             this.chkRembr = new System.Windows.Forms.CheckBox();
             this.txtPwd = new System.Windows.Forms.TextBox();
-            this.txtUerName = new System.Windows.Forms.TextBox();
+            this.txtUserName = new System.Windows.Forms.TextBox();
             this.pictureBox1 = new System.Windows.Forms.PictureBox();
             this.btnSubmit = new System.Windows.Forms.Button();
             this.btnExit = new System.Windows.Forms.Button();
@@ -485,12 +485,12 @@ namespace WIND
             this.txtPwd.Size = new System.Drawing.Size(142, 20);
             this.txtPwd.TabIndex = 1;
             // 
-            // txtUerName
+            // txtUserName
             // 
-            this.txtUerName.Location = new System.Drawing.Point(117, 213);
-            this.txtUerName.Name = "txtUerName";
-            this.txtUerName.Size = new System.Drawing.Size(142, 20);
-            this.txtUerName.TabIndex = 0;
+            this.txtUserName.Location = new System.Drawing.Point(117, 213);
+            this.txtUserName.Name = "txtUserName";
+            this.txtUserName.Size = new System.Drawing.Size(142, 20);
+            this.txtUserName.TabIndex = 0;
             // 
             // pictureBox1
             // 
@@ -536,7 +536,7 @@ namespace WIND
             this.Controls.Add(this.btnSubmit);
             this.Controls.Add(this.chkRembr);
             this.Controls.Add(this.txtPwd);
-            this.Controls.Add(this.txtUerName);
+            this.Controls.Add(this.txtUserName);
             this.Controls.Add(this.pictureBox1);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.MaximizeBox = false;

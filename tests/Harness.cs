@@ -135,7 +135,7 @@ namespace WIND.Tests
         {
             return f =>
             {
-                f.Controls["txtUerName"].Text = sName;
+                f.Controls["txtUserName"].Text = sName;
                 f.Controls["txtPwd"].Text = sPassword;
                 ((CheckBox)f.Controls["chkRembr"]).Checked = bRemember;
                 ((Button)f.Controls["btnSubmit"]).PerformClick();
@@ -184,7 +184,7 @@ namespace WIND.Tests
         }
 
         /// <summary>
-        /// The notice window as FrmMain.AlteringMessages makes it, with admin's unread mail.
+        /// The notice window as FrmMain.AlertingMessages makes it, with admin's unread mail.
         /// </summary>
         public static void ShowNotice(Action<Notification> act)
         {

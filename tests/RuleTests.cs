@@ -65,7 +65,7 @@ namespace WIND.Tests
                 Tools oTools;
                 clsDB objDb = Connect(out oTools);
                 string sErr = string.Empty;
-                return objDb.isWindInegratedInENT(ref sErr) + "/" + oTools.IsLoggERROR;
+                return objDb.isWindIntegratedInENT(ref sErr) + "/" + oTools.IsLoggERROR;
             };
             Assert.Equal("1/True", check("UPDATE SYS_CONFIG SET ENABLE_ERR_LOG = 1"));
             Assert.Equal("0/False", check("UPDATE CONFIG_INTEGRATION SET INTEGRATE_WIND = 0"));
@@ -86,13 +86,13 @@ namespace WIND.Tests
                 {
                     int iLoginSuccess = -1;
                     startWIND oFirst = new startWIND(ref iLoginSuccess, ref oTools, ref objDb);
-                    oFirst.Controls["txtUerName"].Text = "admin";
+                    oFirst.Controls["txtUserName"].Text = "admin";
                     oFirst.Controls["txtPwd"].Text = "wind123";
                     ((CheckBox)oFirst.Controls["chkRembr"]).Checked = bRemember;
                     oFirst.writeLoginInfoXML();
                     sRead.Add(File.ReadAllText(Path.Combine(Home, "UserLoginInfo.xml")).Contains("wind123").ToString());
                     startWIND oNext = new startWIND(ref iLoginSuccess, ref oTools, ref objDb);
-                    sRead.Add(oNext.Controls["txtUerName"].Text + "/" + oNext.Controls["txtPwd"].Text + "/" + ((CheckBox)oNext.Controls["chkRembr"]).Checked);
+                    sRead.Add(oNext.Controls["txtUserName"].Text + "/" + oNext.Controls["txtPwd"].Text + "/" + ((CheckBox)oNext.Controls["chkRembr"]).Checked);
                 }
             });
             Assert.Equal(new[] { "False", "admin/wind123/True", "False", "//False" }, sRead);
