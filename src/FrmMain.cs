@@ -24,10 +24,10 @@ namespace WIND
         private int iIsLoginSuccess = -1;
         private int iCheckMailOn = -1;
         private int iLogined = 0;
-        private DateTime dt = new DateTime();
-        private int iVal = 1;
+        private DateTime dtLastCheck = new DateTime();
+        private int iCheckMailDone = 1;
         private bool isCheckMailClicked;
-        double iStart;
+        double dStart;
         TimeSpan td;
 
         public clsDB objDb;
@@ -82,9 +82,9 @@ namespace WIND
                     dtMails = dsAlert.Tables[0].Copy();
                     if (dtMails.Rows.Count > 0)
                     {
-                        // Setting iVal back to 1 lets cMenuStrip_Opening enable Check Mail and
-                        // Logout again.
-                        iVal = 1;
+                        // Setting iCheckMailDone back to 1 lets cMenuStrip_Opening enable Check Mail
+                        // and Logout again.
+                        iCheckMailDone = 1;
                         //To avoid multiple instances simultaneously show to the end user
                         if (objNoti == null)
                         {
@@ -108,16 +108,16 @@ namespace WIND
                     if (isCheckMailClicked == true)
                     {
                         MessageBox.Show("Check Mails completed. There are no new mails available.", oTools.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        iVal = 1;
+                        iCheckMailDone = 1;
                         cMenuStrip.Close();
                     }
                 }
             }
             catch (Exception ex)
             {
-                // iVal is reset here as well, so a failed check does not leave the menu items
-                // disabled.
-                iVal = 1;
+                // iCheckMailDone is reset here as well, so a failed check does not leave the menu
+                // items disabled.
+                iCheckMailDone = 1;
                 try
                 {
                     oTools.ErrorLog(ex.ToString(), ex.Message, "", "startWind", "WIND");
@@ -141,18 +141,18 @@ namespace WIND
 
         /// <summary>
         /// This arms the polling clock. Ticks stay in the "starting" phase until the elapsed
-        /// seconds pass iStart, then move to "showing". In "showing", mail is fetched once more
-        /// than iTimeIntvl minutes have passed since dt.
+        /// seconds pass dStart, then move to "showing". In "showing", mail is fetched once more
+        /// than iTimeIntvl minutes have passed since dtLastCheck.
         /// </summary>
         private void StartTimer()
         {
             sTimeNow = System.DateTime.Now.TimeOfDay.ToString();
             DateTime n = Convert.ToDateTime(sTimeNow);
-            td = n - dt;
+            td = n - dtLastCheck;
             // The two extra seconds are a grace delay before the first "showing" phase can begin.
-            iStart = td.TotalSeconds + 2;
+            dStart = td.TotalSeconds + 2;
             this.TimerStatus = "starting";
-            dt = Convert.ToDateTime(duration);//initial value
+            dtLastCheck = Convert.ToDateTime(duration);//initial value
             timer1.Enabled = true;
         }
 
@@ -435,9 +435,9 @@ namespace WIND
                     tsmCheckMail.Enabled = false;
                 }
 
-                // iVal is 0 while a manual check is running. Check Mail and Logout stay disabled
-                // until AlertingMessages sets iVal back to 1.
-                if (iVal == 0)
+                // iCheckMailDone is 0 while a manual check is running. Check Mail and Logout stay
+                // disabled until AlertingMessages sets iCheckMailDone back to 1.
+                if (iCheckMailDone == 0)
                 {
                     tsmCheckMail.Enabled = false;
                     logoutToolStripMenuItem.Enabled = false;
@@ -449,18 +449,18 @@ namespace WIND
             }
         }
         /// <summary>
-        /// Elapsed time is measured from dt on every tick. The comparison is strictly greater, so
-        /// with iTimeIntvl = 30 a check runs on the first tick after 30 minutes have passed since
-        /// the last one.
+        /// Elapsed time is measured from dtLastCheck on every tick. The comparison is strictly greater,
+        /// so with iTimeIntvl = 30 a check runs on the first tick after 30 minutes have passed
+        /// since the last one.
         /// </summary>
         private void timer1_Tick(object sender, EventArgs e)
         {
             sTimeNow = System.DateTime.Now.TimeOfDay.ToString();
             DateTime n = Convert.ToDateTime(sTimeNow);
-            td = n - dt;
+            td = n - dtLastCheck;
             if (this.TimerStatus=="starting")
             {
-                if (td.TotalSeconds > iStart)
+                if (td.TotalSeconds > dStart)
                 {
                     this.TimerStatus = "showing";
                 }
@@ -478,10 +478,10 @@ namespace WIND
                     }
                     isCheckMailClicked = false;
                     AlertingMessages();
-                    // Resetting dt to now restarts the interval, so the next check waits another
-                    // full iTimeIntvl minutes.
-                    dt = System.DateTime.Now;
-                    n = dt;
+                    // Resetting dtLastCheck to now restarts the interval, so the next check waits
+                    // another full iTimeIntvl minutes.
+                    dtLastCheck = System.DateTime.Now;
+                    n = dtLastCheck;
                 }
             }
         }
@@ -526,7 +526,7 @@ namespace WIND
         private void tsmCheckMail_Click(object sender, EventArgs e)
         {
             iCheckMailOn = 1;
-            iVal = 0;
+            iCheckMailDone = 0;
             isCheckMailClicked = true;
             tsmCheckMail.Enabled = false;
             AlertingMessages();

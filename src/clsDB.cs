@@ -438,8 +438,8 @@ namespace WIND
         public void OpenConfig(ref Tools roTools)
         {
             int iRet = -1;
-            string iStatus = "";
-            string iConfigFile = "";
+            string sStatusText = "";
+            string sConfigFile = "";
             string sOutValue = "";
             string sServer = "";
             string sProxy = "";
@@ -463,11 +463,11 @@ namespace WIND
                 roTools.ApplicationPath = sServer1;
 
                 //get WrenchConfig.xml relative path
-                iConfigFile = roTools.ApplicationPath;
-                if (!iConfigFile[iConfigFile.Length - 1].ToString().Equals(@"\"))
-                    iConfigFile = iConfigFile + @"\";
-                iConfigFile = iConfigFile + "WrenchConfig.xml";
-                if (!File.Exists(iConfigFile))
+                sConfigFile = roTools.ApplicationPath;
+                if (!sConfigFile[sConfigFile.Length - 1].ToString().Equals(@"\"))
+                    sConfigFile = sConfigFile + @"\";
+                sConfigFile = sConfigFile + "WrenchConfig.xml";
+                if (!File.Exists(sConfigFile))
                 {
                     MessageBox.Show("Configuration file is missing", roTools.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     try
@@ -488,7 +488,7 @@ namespace WIND
                 }
                 roTools.CallLights += new Tools.DelegateCallLights(CallLights);
                 //get target server name 
-                iRet = Manager.ReadData("SERVER", "SERVER_URL", ref sServer, iConfigFile, ref iStatus);
+                iRet = Manager.ReadData("SERVER", "SERVER_URL", ref sServer, sConfigFile, ref sStatusText);
                 if (iRet != 1)
                 {
                     MessageBox.Show("Configuration URL is missing", roTools.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -506,14 +506,14 @@ namespace WIND
                         catch { }
                     }
                 }
-                iRet = Manager.ReadData("SERVER", "PROXY_URL", ref sProxy, iConfigFile, ref iStatus);
-                iRet = Manager.ReadData("SERVER", "PROXY_USER_NAME", ref sProxyUserName, iConfigFile, ref iStatus);
-                iRet = Manager.ReadData("SERVER", "PROXY_PASSWORD", ref sProxyPassword, iConfigFile, ref iStatus);
+                iRet = Manager.ReadData("SERVER", "PROXY_URL", ref sProxy, sConfigFile, ref sStatusText);
+                iRet = Manager.ReadData("SERVER", "PROXY_USER_NAME", ref sProxyUserName, sConfigFile, ref sStatusText);
+                iRet = Manager.ReadData("SERVER", "PROXY_PASSWORD", ref sProxyPassword, sConfigFile, ref sStatusText);
 
-                iRet = Cryptography.Decrypt_String(sServer, ref sOutValue, ref iStatus);
-                iRet = Cryptography.Decrypt_String(sProxy, ref sProxyServer, ref iStatus);
-                iRet = Cryptography.Decrypt_String(sProxyUserName, ref sProxyServerUserName, ref iStatus);
-                iRet = Cryptography.Decrypt_String(sProxyPassword, ref sProxyServerPassword, ref iStatus);
+                iRet = Cryptography.Decrypt_String(sServer, ref sOutValue, ref sStatusText);
+                iRet = Cryptography.Decrypt_String(sProxy, ref sProxyServer, ref sStatusText);
+                iRet = Cryptography.Decrypt_String(sProxyUserName, ref sProxyServerUserName, ref sStatusText);
+                iRet = Cryptography.Decrypt_String(sProxyPassword, ref sProxyServerPassword, ref sStatusText);
 
                 sOutValue = sOutValue.Replace("\0", "");
                 sProxyServer = sProxyServer.Replace("\0", "");
@@ -551,7 +551,7 @@ namespace WIND
                 {
                     int ivalueReturned = -1;
                     string sValueReturned = "-1";
-                    if (Manager.ReadData("OPTIONS", "LOCAL_SERVER", ref sValueReturned, iConfigFile, ref iStatus) == 1)
+                    if (Manager.ReadData("OPTIONS", "LOCAL_SERVER", ref sValueReturned, sConfigFile, ref sStatusText) == 1)
                         ivalueReturned = Convert.ToInt32(sValueReturned);
                     roTools.LocalServerID = ivalueReturned;
                     
