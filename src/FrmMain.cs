@@ -233,24 +233,22 @@ namespace WIND
                 objWindStart.ShowDialog();
                 // This clears the flag set by the Login menu item, whatever the dialog returned.
                 iLogined = 0;
-                if (objWindStart.iLoginSuccess == (int)1)
+                if (objWindStart.iLoginSuccess == 1)
                 {
                     loginToolStripMenuItem.Enabled = true;
                     this.sWindLoginName = objWindStart.sWindLoginName;
                     ShowNotification(UserStatus.ENABLED.ToString());
                     oTools.LoginName = objWindStart.sWindLoginName;
-                    // The fixed 30 is replaced at once by the interval returned from the dialog.
-                    iTimeIntvl = 30;
                     iTimeIntvl = objWindStart.iTimeInterval;
                     StartTimer();
                     sWindCrntStatus = WindLoginStatus.Logined.ToString();
                 }
-                else if (objWindStart.iLoginSuccess == (int)0)
+                else if (objWindStart.iLoginSuccess == 0)
                 {
                     Application.Exit();
                     return;
                 }
-                else if (objWindStart.iLoginSuccess == (int)2)//Cancel
+                else if (objWindStart.iLoginSuccess == 2)//Cancel
                 {
 
                     Application.Exit();
@@ -284,8 +282,7 @@ namespace WIND
                 this.Opacity = 0;
                 string sErr = string.Empty;
 
-                clsDB c = new clsDB(ref oTools);
-                c.OpenConfig(ref oTools);
+                new clsDB(ref oTools).OpenConfig(ref oTools);
                 if (this.IsDisposed)
                     return;
 
@@ -391,8 +388,8 @@ namespace WIND
         }
 
         /// <summary>
-        /// Every item is disabled first and then enabled to match the current state, so nothing
-        /// carries over from the last time the menu opened. Exit always ends up enabled.
+        /// Every item but Exit, which is always enabled, is disabled first and then enabled to match
+        /// the current state, so nothing carries over from the last time the menu opened.
         /// </summary>
         private void cMenuStrip_Opening(object sender, CancelEventArgs e)
         {
@@ -400,7 +397,6 @@ namespace WIND
             {
                 loginToolStripMenuItem.Enabled = false;
                 logoutToolStripMenuItem.Enabled = false;
-                exitToolStripMenuItem.Enabled = false;
                 exitToolStripMenuItem.Enabled = true;
                 tsmCheckMail.Enabled = false;
 
@@ -481,7 +477,6 @@ namespace WIND
                     // Resetting dtLastCheck to now restarts the interval, so the next check waits
                     // another full iTimeIntvl minutes.
                     dtLastCheck = System.DateTime.Now;
-                    n = dtLastCheck;
                 }
             }
         }

@@ -35,7 +35,7 @@ namespace WIND
                     {
                         // The first argument is taken as the Wrench login name. FrmMain_Load uses
                         // it to look up the WIND user and then clears it.
-                        fm.WRENCHLOGINNAME = sArgs[0].ToString();
+                        fm.WRENCHLOGINNAME = sArgs[0];
                     }
                 }
                 Application.Run(fm);

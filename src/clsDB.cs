@@ -365,7 +365,7 @@ namespace WIND
                         if ((oDS.Tables.Count == 2) && (oDS.Tables[1].Rows.Count > 0)
                             && (oDS.Tables[1].Rows[0]["ENABLE_ERR_LOG"] != DBNull.Value)
                             && (oDS.Tables[1].Rows[0]["ENABLE_ERR_LOG"].ToString().Trim().Length > 0))
-                            oTools.IsLoggERROR = (Convert.ToInt32(oDS.Tables[1].Rows[0]["ENABLE_ERR_LOG"].ToString().Trim()) == 1 ? true : false);
+                            oTools.IsLoggERROR = Convert.ToInt32(oDS.Tables[1].Rows[0]["ENABLE_ERR_LOG"].ToString().Trim()) == 1;
 
                         if (Convert.ToInt16(oDS.Tables[0].Rows[0]["INTEGRATE_WIND"].ToString()) == 1)
                             iRet= 1;

@@ -92,16 +92,6 @@ namespace WIND
                 {
                     strEncrypted = string.Empty;
                 }
-                bool bSave = false;
-                if (chkRembr.Checked == true)
-                {
-                    bSave = true;
-                }
-                else
-                {
-                    bSave = false;
-                }
-
                 dtInfo.Columns.Add("Name");
                 dtInfo.Columns.Add("Password");
                 dtInfo.Columns.Add("isRemember", typeof(bool));
@@ -109,7 +99,7 @@ namespace WIND
                 dr = dtInfo.NewRow();
                 dr["Name"] = this.txtUserName.Text;
                 dr["Password"] = strEncrypted;
-                dr["isRemember"] = bSave;
+                dr["isRemember"] = chkRembr.Checked;
 
                 dtInfo.Rows.Add(dr);
                 dtInfo.AcceptChanges();
