@@ -41,7 +41,7 @@ namespace WIND.Tests
         }
 
         [Fact]
-        public void Job1_Start_RefusesWithoutTheComponentDllsAndBesideARunningCopy()
+        public void Start_RefusesWithoutTheComponentDllsAndBesideARunningCopy()
         {
             FreshDatabase();
             string sDll = Path.Combine(Home, "Interop.IWshRuntimeLibrary.dll");
@@ -69,7 +69,7 @@ namespace WIND.Tests
         }
 
         [Fact]
-        public void Job2_Configuration_IsRead_AMissingFileOrSettingIsReportedAndEndsTheProgram()
+        public void Configuration_IsRead_AMissingFileOrSettingIsReportedAndEndsTheProgram()
         {
             FreshDatabase();
             Tools oTools;
@@ -97,7 +97,7 @@ namespace WIND.Tests
         }
 
         [Fact]
-        public void Job3_ServerCheck_TheProgramEndsWhereWindIsNotIntegrated()
+        public void ServerCheck_TheProgramEndsWhereWindIsNotIntegrated()
         {
             FreshDatabase("UPDATE CONFIG_INTEGRATION SET INTEGRATE_WIND = 0");
             bool bEnded = false;
@@ -107,7 +107,7 @@ namespace WIND.Tests
         }
 
         [Fact]
-        public void Job4_AutomaticSignIn_AKnownAccountGetsItsMailWithoutTheLoginDialog()
+        public void AutomaticSignIn_AKnownAccountGetsItsMailWithoutTheLoginDialog()
         {
             FreshDatabase(KnownAccount("admin"));
             string[] sSubjects = null;
@@ -116,7 +116,7 @@ namespace WIND.Tests
         }
 
         [Fact]
-        public void Job5_LoginDialog_SignsInAnUnknownAccountsUser()
+        public void LoginDialog_SignsInAnUnknownAccountsUser()
         {
             FreshDatabase();
             string[] sSubjects = null;
@@ -143,7 +143,7 @@ namespace WIND.Tests
         }
 
         [Fact]
-        public void Job6_TimedAlerts_LaterChecksShowOnlyTheMailNotYetPoppedUp()
+        public void TimedAlerts_LaterChecksShowOnlyTheMailNotYetPoppedUp()
         {
             FreshDatabase(KnownAccount("admin"));
             string[] sFirst = null, sSecond = null;
@@ -167,7 +167,7 @@ namespace WIND.Tests
         }
 
         [Fact]
-        public void Job7_NoticeWindow_MarksItsMailsPoppedUpAndAnOpenedMailRead()
+        public void NoticeWindow_MarksItsMailsPoppedUpAndAnOpenedMailRead()
         {
             FreshDatabase();
             string sMessage = null;
@@ -182,7 +182,7 @@ namespace WIND.Tests
         }
 
         [Fact]
-        public void Job8_TrayMenu_ChecksMailLogsOutAndInAndExits()
+        public void TrayMenu_ChecksMailLogsOutAndInAndExits()
         {
             FreshDatabase(KnownAccount("admin"));
             string sSignedIn = null, sLoggedOut = null, sSignedInAgain = null;
@@ -213,7 +213,7 @@ namespace WIND.Tests
         }
 
         [Fact]
-        public void Job9_ErrorLog_AFailedCheckIsLoggedWhenLoggingIsOn()
+        public void ErrorLog_AFailedCheckIsLoggedWhenLoggingIsOn()
         {
             FreshDatabase(KnownAccount("admin"), "UPDATE SYS_CONFIG SET ENABLE_ERR_LOG = 1");
             Run(() =>
